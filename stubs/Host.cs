@@ -11,25 +11,19 @@ namespace UnityEngine
     {
         public static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<GameObject> doomed = new List<GameObject>();
-        internal static readonly List<Invoke> invokes = new List<Invoke>();
-        internal static readonly List<Routine> routines = new List<Routine>();
+        internal static readonly List<Timer> invokes = new List<Timer>();
+        internal static readonly List<Timer> routines = new List<Timer>();
         internal static double now;
-        private static HashSet<(Collider, Collider)> contacts = new HashSet<(Collider, Collider)>();
-        private static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
+        private static HashSet<(Collider a, Collider b)> contacts = new HashSet<(Collider a, Collider b)>();
 
-        internal class Invoke
+        // An invoke by name, or a coroutine
+        internal class Timer
         {
             public MonoBehaviour owner;
             public string name;
-            public double due;
-            public float rate;
-        }
-
-        internal class Routine
-        {
-            public MonoBehaviour owner;
             public IEnumerator body;
             public double due;
+            public float rate;
         }
 
         // Empties the scene and sets the clock and the keys back
@@ -40,8 +34,7 @@ namespace UnityEngine
             invokes.Clear();
             routines.Clear();
             contacts.Clear();
-            now = 0;
-            Time.time = 0;
+            now = Time.time = 0;
             Input.Hold();
             Input.EndFrame();
         }
@@ -57,17 +50,17 @@ namespace UnityEngine
             {
                 Send(go, "Update", null);
             }
-            foreach (Invoke call in invokes.ToArray())
+            foreach (Timer call in invokes.ToArray())
             {
-                if (invokes.Contains(call) && Due(call.due))
+                if (invokes.Contains(call) && Due(call))
                 {
                     call.due += call.rate;
                     Call(call.owner, call.name, null);
                 }
             }
-            foreach (Routine routine in routines.ToArray())
+            foreach (Timer routine in routines.ToArray())
             {
-                if (routines.Contains(routine) && Due(routine.due))
+                if (routines.Contains(routine) && Due(routine))
                 {
                     Resume(routine);
                 }
@@ -83,19 +76,15 @@ namespace UnityEngine
         }
 
         // Frame times add up with rounding, so a wait of six frames of 1/60 s still ends on the sixth
-        private static bool Due(double due)
-        {
-            return now >= due - 1e-6;
-        }
+        private static bool Due(Timer timer) => now >= timer.due - 1e-6;
 
         // Runs a coroutine to its next yield; it resumes after the WaitForSeconds it yields
-        internal static void Resume(Routine routine)
+        internal static void Resume(Timer routine)
         {
             routines.Remove(routine);
             if (routine.body.MoveNext())
             {
-                WaitForSeconds wait = routine.body.Current as WaitForSeconds;
-                routine.due = now + (wait == null ? 0 : wait.seconds);
+                routine.due = now + ((routine.body.Current as WaitForSeconds)?.seconds ?? 0);
                 routines.Add(routine);
             }
         }
@@ -103,13 +92,9 @@ namespace UnityEngine
         // Calls a message on each script of an active object, starting a script before its first message
         private static void Send(GameObject go, string message, object argument)
         {
-            if (!go.activeSelf)
+            foreach (Component part in go.components)
             {
-                return;
-            }
-            foreach (Component part in go.components.ToArray())
-            {
-                if (part is MonoBehaviour behaviour)
+                if (go.activeSelf && part is MonoBehaviour behaviour)
                 {
                     if (!behaviour.started)
                     {
@@ -124,11 +109,8 @@ namespace UnityEngine
         private static void Call(MonoBehaviour behaviour, string name, object argument)
         {
             MethodInfo method = behaviour.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (method != null)
-            {
-                object[] arguments = method.GetParameters().Length == 0 ? null : new[] { argument };
-                method.Invoke(behaviour, BindingFlags.DoNotWrapExceptions, null, arguments, null);
-            }
+            object[] arguments = method?.GetParameters().Length == 1 ? new[] { argument } : null;
+            method?.Invoke(behaviour, BindingFlags.DoNotWrapExceptions, null, arguments, null);
         }
 
         // Rigidbodies fall and move, then touching boxes get their contact messages
@@ -137,27 +119,18 @@ namespace UnityEngine
             List<Collider> boxes = new List<Collider>();
             foreach (GameObject go in objects)
             {
-                if (!go.activeSelf)
-                {
-                    continue;
-                }
                 Rigidbody body = go.GetComponent<Rigidbody>();
-                if (body != null)
+                if (go.activeSelf && body != null)
                 {
-                    if (body.useGravity)
-                    {
-                        body.velocity += gravity * deltaTime;
-                    }
+                    body.velocity.y -= body.useGravity ? 9.81f * deltaTime : 0;
                     go.transform.position += body.velocity * deltaTime;
                 }
-                Collider box = go.GetComponent<Collider>();
-                if (box != null)
+                if (go.activeSelf && go.GetComponent<Collider>() != null)
                 {
-                    boxes.Add(box);
+                    boxes.Add(go.GetComponent<Collider>());
                 }
             }
-
-            HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+            HashSet<(Collider a, Collider b)> touching = new HashSet<(Collider a, Collider b)>();
             for (int i = 0; i < boxes.Count; i++)
             {
                 for (int j = i + 1; j < boxes.Count; j++)
@@ -168,17 +141,12 @@ namespace UnityEngine
                     }
                 }
             }
-
             foreach ((Collider a, Collider b) pair in touching)
             {
                 bool trigger = pair.a.isTrigger || pair.b.isTrigger;
-                if (!contacts.Contains(pair))
+                if (!contacts.Contains(pair) || !trigger)
                 {
-                    Tell(pair, trigger ? "OnTriggerEnter" : "OnCollisionEnter");
-                }
-                else if (!trigger)
-                {
-                    Tell(pair, "OnCollisionStay");
+                    Tell(pair, trigger ? "OnTriggerEnter" : contacts.Contains(pair) ? "OnCollisionStay" : "OnCollisionEnter");
                 }
             }
             foreach ((Collider a, Collider b) pair in contacts)
@@ -222,21 +190,15 @@ namespace UnityEngine
                 {
                     return false;
                 }
-                if (overlap[axis] < overlap[shortest])
-                {
-                    shortest = axis;
-                }
+                shortest = overlap[axis] < overlap[shortest] ? axis : shortest;
             }
             if (!a.isTrigger && !b.isTrigger && overlap[shortest] > 0 && (bodyA == null || bodyB == null))
             {
                 Rigidbody body = bodyA ?? bodyB;
-                Collider other = body == bodyA ? b : a;
                 Vector3 position = body.transform.position;
-                position[shortest] += position[shortest] >= other.transform.position[shortest] ? overlap[shortest] : -overlap[shortest];
+                position[shortest] += position[shortest] >= (body == bodyA ? b : a).transform.position[shortest] ? overlap[shortest] : -overlap[shortest];
                 body.transform.position = position;
-                Vector3 velocity = body.velocity;
-                velocity[shortest] = 0;
-                body.velocity = velocity;
+                body.velocity[shortest] = 0;
             }
             return true;
         }

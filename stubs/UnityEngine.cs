@@ -16,13 +16,9 @@ namespace UnityEngine
             copy.tag = original.tag;
             copy.transform.position = position;
             copy.transform.rotation = rotation;
-            foreach (Component part in original.components)
+            for (int i = 1; i < original.components.Count; i++) // after its Transform
             {
-                if (part is Transform)
-                {
-                    continue;
-                }
-                Component clone = (Component)part.MemberwiseCopy();
+                Component clone = (Component)original.components[i].MemberwiseCopy();
                 clone.gameObject = copy;
                 if (clone is MonoBehaviour behaviour)
                 {
@@ -34,15 +30,8 @@ namespace UnityEngine
         }
 
         // Takes the object out of the scene at the end of the frame
-        public static void Destroy(GameObject obj)
-        {
-            Host.doomed.Add(obj);
-        }
-
-        internal object MemberwiseCopy()
-        {
-            return MemberwiseClone();
-        }
+        public static void Destroy(GameObject obj) => Host.doomed.Add(obj);
+        internal object MemberwiseCopy() => MemberwiseClone();
     }
 
     public class GameObject : Object
@@ -61,15 +50,8 @@ namespace UnityEngine
             Host.objects.Add(this);
         }
 
-        public void SetActive(bool value)
-        {
-            activeSelf = value;
-        }
-
-        public bool CompareTag(string value)
-        {
-            return tag == value;
-        }
+        public void SetActive(bool value) => activeSelf = value;
+        public bool CompareTag(string value) => tag == value;
 
         public T AddComponent<T>() where T : Component, new()
         {
@@ -96,12 +78,8 @@ namespace UnityEngine
     {
         public GameObject gameObject;
 
-        public Transform transform { get { return gameObject.transform; } }
-
-        public T GetComponent<T>() where T : Component
-        {
-            return gameObject.GetComponent<T>();
-        }
+        public Transform transform => gameObject.transform;
+        public T GetComponent<T>() where T : Component => gameObject.GetComponent<T>();
     }
 
     public class Transform : Component
@@ -116,13 +94,10 @@ namespace UnityEngine
             set { offset = parent == null ? value : value - parent.position; }
         }
 
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
+        public Vector3 forward => rotation * Vector3.forward;
 
         // Moves along the object's own axes
-        public void Translate(Vector3 translation)
-        {
-            position += rotation * translation;
-        }
+        public void Translate(Vector3 translation) => position += rotation * translation;
     }
 
     public class MonoBehaviour : Component
@@ -130,25 +105,10 @@ namespace UnityEngine
         internal bool started;
 
         // Runs to the first yield at once
-        public void StartCoroutine(IEnumerator routine)
-        {
-            Host.Resume(new Host.Routine { owner = this, body = routine });
-        }
-
-        public void StopAllCoroutines()
-        {
-            Host.routines.RemoveAll(routine => routine.owner == this);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            Host.invokes.Add(new Host.Invoke { owner = this, name = methodName, due = Host.now + time, rate = repeatRate });
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Host.invokes.RemoveAll(call => call.owner == this && call.name == methodName);
-        }
+        public void StartCoroutine(IEnumerator routine) => Host.Resume(new Host.Timer { owner = this, body = routine });
+        public void StopAllCoroutines() => Host.routines.RemoveAll(routine => routine.owner == this);
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => Host.invokes.Add(new Host.Timer { owner = this, name = methodName, due = Host.now + time, rate = repeatRate });
+        public void CancelInvoke(string methodName) => Host.invokes.RemoveAll(call => call.owner == this && call.name == methodName);
     }
 
     public struct Vector3
@@ -164,9 +124,9 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public static Vector3 up { get { return new Vector3(0, 1, 0); } }
-        public static Vector3 right { get { return new Vector3(1, 0, 0); } }
-        public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
+        public static Vector3 up => new Vector3(0, 1, 0);
+        public static Vector3 right => new Vector3(1, 0, 0);
+        public static Vector3 forward => new Vector3(0, 0, 1);
 
         public float this[int axis]
         {
@@ -186,10 +146,10 @@ namespace UnityEngine
             return current + toTarget / distance * maxDistanceDelta;
         }
 
-        public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
-        public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-        public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
+        public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+        public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+        public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
     }
 
     public struct Quaternion
@@ -199,7 +159,7 @@ namespace UnityEngine
         public float z;
         public float w;
 
-        public static Quaternion identity { get { return new Quaternion { w = 1 }; } }
+        public static Quaternion identity => new Quaternion { w = 1 };
 
         // Rotates a vector: t = 2 (q x v), v' = v + w t + q x t
         public static Vector3 operator *(Quaternion q, Vector3 v)
@@ -218,10 +178,7 @@ namespace UnityEngine
         public bool useGravity = true;
 
         // Impulse: an instant change of velocity
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            velocity += force / mass;
-        }
+        public void AddForce(Vector3 force, ForceMode mode) => velocity += force / mass;
     }
 
     public enum ForceMode { Impulse }
@@ -242,15 +199,8 @@ namespace UnityEngine
     {
         private Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
-        public void SetBool(string name, bool value)
-        {
-            bools[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            return bools.TryGetValue(name, out bool value) && value;
-        }
+        public void SetBool(string name, bool value) => bools[name] = value;
+        public bool GetBool(string name) => bools.TryGetValue(name, out bool value) && value;
     }
 
     public enum KeyCode { A, D, S, W, Space, LeftShift, R, Mouse0 }
@@ -261,49 +211,23 @@ namespace UnityEngine
         private static HashSet<KeyCode> last = new HashSet<KeyCode>();
 
         // The start and the tests say which keys are held from the next frame on
-        public static void Hold(params KeyCode[] keys)
-        {
-            held = new HashSet<KeyCode>(keys);
-        }
+        public static void Hold(params KeyCode[] keys) => held = new HashSet<KeyCode>(keys);
+        internal static void EndFrame() => last = new HashSet<KeyCode>(held);
 
-        internal static void EndFrame()
-        {
-            last = new HashSet<KeyCode>(held);
-        }
-
-        // Unity's default axes, unsmoothed
+        // Unity's default axes, unsmoothed: Horizontal A/D, Vertical S/W, Jump Space
         public static float GetAxis(string axisName)
         {
-            if (axisName == "Horizontal")
+            if (axisName == "Jump")
             {
-                return Axis(KeyCode.A, KeyCode.D);
+                return held.Contains(KeyCode.Space) ? 1 : 0;
             }
-            if (axisName == "Vertical")
-            {
-                return Axis(KeyCode.S, KeyCode.W);
-            }
-            return held.Contains(KeyCode.Space) ? 1 : 0; // Jump
+            return axisName == "Horizontal" ? Axis(KeyCode.A, KeyCode.D) : Axis(KeyCode.S, KeyCode.W);
         }
+        private static float Axis(KeyCode negative, KeyCode positive) => (held.Contains(positive) ? 1 : 0) - (held.Contains(negative) ? 1 : 0);
 
-        private static float Axis(KeyCode negative, KeyCode positive)
-        {
-            return (held.Contains(positive) ? 1 : 0) - (held.Contains(negative) ? 1 : 0);
-        }
-
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return held.Contains(key) && !last.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return !held.Contains(key) && last.Contains(key);
-        }
-
-        public static bool GetMouseButtonUp(int button)
-        {
-            return GetKeyUp(KeyCode.Mouse0 + button);
-        }
+        public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !last.Contains(key);
+        public static bool GetKeyUp(KeyCode key) => !held.Contains(key) && last.Contains(key);
+        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
     }
 
     public static class Time
@@ -325,33 +249,24 @@ namespace UnityEngine
         private static System.Random source = new System.Random();
 
         // The bounds may come in either order
-        public static float Range(float minInclusive, float maxInclusive)
-        {
-            return minInclusive + (float)source.NextDouble() * (maxInclusive - minInclusive);
-        }
+        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)source.NextDouble() * (maxInclusive - minInclusive);
     }
 
     public static class Mathf
     {
-        public static int Min(int a, int b) { return Math.Min(a, b); }
+        public static int Min(int a, int b) => Math.Min(a, b);
     }
 
     public static class Debug
     {
-        public static void LogWarning(object message)
-        {
-            Console.Error.WriteLine(message);
-        }
+        public static void LogWarning(object message) => Console.Error.WriteLine(message);
     }
 
     public class WaitForSeconds
     {
         public float seconds;
 
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
+        public WaitForSeconds(float seconds) => this.seconds = seconds;
     }
 
     [AttributeUsage(AttributeTargets.Field)]
