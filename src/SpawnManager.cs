@@ -66,9 +66,8 @@ public class SpawnManager : MonoBehaviour
                 counter++;
                 counter2++;
                 counter3++;
-                // Each round shortens the middle interval by 0.5 seconds, from 6, to a floor of 3
-                // applied after this call. The clamp only affects the next restart.
-                spawnInterval -= 0.5f;
+                // Each round shortens the middle interval by 0.5 seconds, from 6, to a floor of 3.
+                spawnInterval = Mathf.Max(spawnInterval - 0.5f, 3f);
                 InvokeRepeating("SpawnFastEnemy", startDelay, spawnInterval);
             }
         }
