@@ -143,20 +143,21 @@ public class GameTests
         scene.Run(2.1f);
         Assert.Equal("Ammo: 30/252", shoot.ammoText.text);
         // Nothing to fill with a full magazine, or once the reserve has run out
-        scene.Run(0.1f, KeyCode.R);
-        scene.Run(2.6f);
-        Assert.Equal("Ammo: 30/252", shoot.ammoText.text);
+        Assert.Equal("Ammo: 30/252", Reload());
         Assert.False(shoot.reloadSliderToggle.activeSelf);
-
         shoot.maxAmmo = 10;
         shoot.ammo = 12;
-        scene.Run(0.1f, KeyCode.R);
-        scene.Run(2.6f);
-        Assert.Equal("Ammo: 22/0", shoot.ammoText.text);
-        scene.Run(0.1f, KeyCode.R);
-        scene.Run(2.6f);
-        Assert.Equal("Ammo: 22/0", shoot.ammoText.text);
+        Assert.Equal("Ammo: 22/0", Reload());
+        Assert.Equal("Ammo: 22/0", Reload());
         Assert.False(shoot.reloadSliderToggle.activeSelf);
+    }
+
+    // R, then long enough for a reload
+    private string Reload()
+    {
+        scene.Run(0.1f, KeyCode.R);
+        scene.Run(2.6f);
+        return scene.shoot.ammoText.text;
     }
 
     // Where and when each enemy appears, frame by frame
