@@ -119,7 +119,8 @@ public static class Program
         while ((line = Console.ReadLine()) != null)
         {
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            bool read = words.Length > 0 && float.TryParse(words[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds) && seconds >= 0;
+            float seconds = -1;
+            bool read = words.Length > 0 && float.TryParse(words[0], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) && seconds >= 0;
             List<KeyCode> keys = new List<KeyCode>();
             foreach (string word in words.Skip(1))
             {
@@ -131,7 +132,7 @@ public static class Program
                 Console.WriteLine("Can't read \"" + line + "\": write SECONDS KEY..., keys W A S D Space LeftShift Mouse0 R");
                 continue;
             }
-            scene.Run(float.Parse(words[0], CultureInfo.InvariantCulture), keys.ToArray());
+            scene.Run(seconds, keys.ToArray());
             Console.WriteLine(scene.Screen());
         }
     }
