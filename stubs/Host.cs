@@ -120,14 +120,15 @@ namespace UnityEngine
             foreach (GameObject go in objects)
             {
                 Rigidbody body = go.GetComponent<Rigidbody>();
+                Collider box = go.GetComponent<Collider>();
                 if (go.activeSelf && body != null)
                 {
                     body.velocity.y -= body.useGravity ? 9.81f * deltaTime : 0;
                     go.transform.position += body.velocity * deltaTime;
                 }
-                if (go.activeSelf && go.GetComponent<Collider>() != null)
+                if (go.activeSelf && box != null)
                 {
-                    boxes.Add(go.GetComponent<Collider>());
+                    boxes.Add(box);
                 }
             }
             HashSet<(Collider a, Collider b)> touching = new HashSet<(Collider a, Collider b)>();
@@ -143,10 +144,14 @@ namespace UnityEngine
             }
             foreach ((Collider a, Collider b) pair in touching)
             {
-                bool trigger = pair.a.isTrigger || pair.b.isTrigger;
-                if (!contacts.Contains(pair) || !trigger)
+                bool known = contacts.Contains(pair);
+                if (!pair.a.isTrigger && !pair.b.isTrigger)
                 {
-                    Tell(pair, trigger ? "OnTriggerEnter" : contacts.Contains(pair) ? "OnCollisionStay" : "OnCollisionEnter");
+                    Tell(pair, known ? "OnCollisionStay" : "OnCollisionEnter");
+                }
+                else if (!known)
+                {
+                    Tell(pair, "OnTriggerEnter");
                 }
             }
             foreach ((Collider a, Collider b) pair in contacts)
