@@ -76,10 +76,9 @@ public class SpawnManager : MonoBehaviour
         {
             timer3 += Time.deltaTime;
 
-            // The restart only happens on frames where the timer is still under 0.02 seconds,
-            // right after a reset. A frame longer than that skips the restart for that whole
-            // cycle.
-            if(timer3 < 0.02)
+            // The restart happens once, on the first frame of each cycle, when the timer holds
+            // only that frame's time.
+            if(timer3 <= Time.deltaTime)
             {
                 InvokeRepeating("SpawnFastEnemyLeft", startDelay, spawnInterval2); //Left spawn - Round 6
             } else if(timer3 > 60)
@@ -102,7 +101,7 @@ public class SpawnManager : MonoBehaviour
         {
             timer4 += Time.deltaTime;
 
-            if (timer4 < 0.02)
+            if (timer4 <= Time.deltaTime)
             {
                 InvokeRepeating("SpawnFastEnemyRight", startDelay, spawnInterval4); // Right spawn - Round 11
             }
@@ -121,7 +120,7 @@ public class SpawnManager : MonoBehaviour
         if(counter3 >= 16)
         {
             timer5 += Time.deltaTime;
-            if(timer5 < 0.02)
+            if(timer5 <= Time.deltaTime)
             {
                 // Unlike the other spawners, the Enemy1 interval stays fixed at 8 seconds.
                 InvokeRepeating("SpawnEnemy1", startDelay, spawnInterval3); // Normal spawn - Round 16

@@ -160,13 +160,13 @@ public class GameTests
         return scene.shoot.ammoText.text;
     }
 
-    // Where and when each enemy appears, frame by frame
-    private List<(float time, Vector3 at, GameObject enemy)> Spawns(float seconds)
+    // Where and when each enemy appears, frame by frame at the given frame rate
+    private List<(float time, Vector3 at, GameObject enemy)> Spawns(float seconds, int rate = 60)
     {
         List<(float, Vector3, GameObject)> spawns = new List<(float, Vector3, GameObject)>();
-        for (int frame = 0; frame < seconds * 60; frame++)
+        for (int frame = 0; frame < seconds * rate; frame++)
         {
-            scene.Run(1f / 60);
+            Host.Step(1f / rate);
             foreach (GameObject enemy in Host.objects.Where(go => go.activeSelf && go.CompareTag("Enemy") && seen.Add(go)).ToArray())
             {
                 spawns.Add((Time.time, enemy.transform.position, enemy));
@@ -194,10 +194,13 @@ public class GameTests
         Assert.Equal("Round: 2", spawner.roundText.text);
         spawner.counter = 5;
         spawner.timer1 = 61;
-        beforeSix.AddRange(Spawns(15.1f));
+        beforeSix.AddRange(Spawns(15.1f, 200));
         Assert.DoesNotContain(beforeSix, spawn => spawn.at.x == -37);
         Assert.Equal("Round: 6", spawner.roundText.text);
-        Assert.Contains(Spawns(2.1f), spawn => spawn.at.x == -37);
+        // The left spawner starts once a cycle, at 200 frames a second as at 30
+        Assert.Single(Spawns(2.1f), spawn => spawn.at.x == -37);
+        spawner.timer3 = 75;
+        Assert.Single(Spawns(2.1f, 30), spawn => spawn.at.x == -37);
 
         // From round 8 the middle spawner keeps its floor of 3 s
         spawner.counter = 7;
