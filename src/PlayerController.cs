@@ -64,9 +64,8 @@ public class PlayerController : MonoBehaviour
         transform.Translate(Vector3.forward * verticalInput * Time.deltaTime * speed);
 
         jumpInput = Input.GetAxis("Jump");
-        // GetAxis is used as a trigger, so while Jump is held and isGrounded is still true, an
-        // impulse is added every frame until a collision exit clears it.
-        if (jumpInput > 0 && isGrounded)
+        // One impulse for each press of Jump while grounded, however long it is held.
+        if (Input.GetButtonDown("Jump") && isGrounded)
         {
             playerRB.AddForce(Vector3.up * jumpForce, ForceMode.Impulse); 
         }

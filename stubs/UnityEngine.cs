@@ -228,6 +228,8 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => held.Contains(key) && !last.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !held.Contains(key) && last.Contains(key);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+        // Only the Jump button, on Space, is asked for
+        public static bool GetButtonDown(string buttonName) => GetKeyDown(KeyCode.Space);
     }
 
     public static class Time

@@ -58,6 +58,13 @@ public class GameTests
         scene.Run(1.5f);
         Assert.Equal(1f, Position.y, 3);
         Assert.True(animator.GetBool("OnGround"));
+        // At 1000 frames a second the ground contact outlasts the first frame: still one impulse
+        Input.Hold(KeyCode.Space);
+        for (int frame = 0; frame < 100; frame++)
+        {
+            Host.Step(0.001f);
+        }
+        Assert.InRange(scene.player.GetComponent<Rigidbody>().velocity.y, 4f, 4.1f);
     }
 
     [Fact]
