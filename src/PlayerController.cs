@@ -147,20 +147,20 @@ public class PlayerController : MonoBehaviour
             // Damage scales with contact time, so an "Enemy" drains one health per second of
             // contact and "Enemy1" drains 1.5.
             health -= Time.deltaTime;
-            if(health <= 0)
+            if(health <= 0 && !menuEnable.activeSelf)
             {
                 menuEnable.SetActive(true);
                 Cursor.lockState = CursorLockMode.None;
                 Instantiate(camera, cameraSpawn.position, cameraSpawn.rotation);
                 // The player object is destroyed, so a spare camera is spawned to keep rendering
-                // the menu.
+                // the menu; the shown menu keeps a second contact from dying again.
                 Destroy(gameObject);
             }
         } else if (collision.gameObject.CompareTag("Enemy1"))
         {
             float halfDamage = 1.5f;
             health -= halfDamage * Time.deltaTime;
-            if (health <= 0)
+            if (health <= 0 && !menuEnable.activeSelf)
             {
                 menuEnable.SetActive(true);
                 Cursor.lockState = CursorLockMode.None;
