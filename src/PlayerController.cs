@@ -79,32 +79,30 @@ public class PlayerController : MonoBehaviour
             speed = 3.5f;
         }
 
-        // The names do not match the axes they guard; the bounds are x from -21 to 30.5 and z from
-        // -49.5 to -3.8.
-        float rightSideLimit = 21f;
-        float leftSideLimit = 30.5f;
-        float topLimit = 49.5f;
-        float bottomLimit = 3.8f;
+        // The bounds are x from -21 to 30.5 and z from -49.5 to -3.8.
+        float leftSideLimit = 21f;
+        float rightSideLimit = 30.5f;
+        float bottomLimit = 49.5f;
+        float topLimit = 3.8f;
 
-        if(transform.position.x < -rightSideLimit)
+        if(transform.position.x < -leftSideLimit)
         {
-            transform.position = new Vector3(-rightSideLimit, transform.position.y, transform.position.z);
+            transform.position = new Vector3(-leftSideLimit, transform.position.y, transform.position.z);
         }
 
-        if(transform.position.x > leftSideLimit)
+        if(transform.position.x > rightSideLimit)
         {
-            transform.position = new Vector3(leftSideLimit, transform.position.y, transform.position.z);
+            transform.position = new Vector3(rightSideLimit, transform.position.y, transform.position.z);
         }
 
-        if(transform.position.z < -topLimit)
-        {
-            transform.position = new Vector3(transform.position.x, transform.position.y, -topLimit);
-        }
-
-        // The bottom bound is negated, so the player is held at z no greater than -3.8.
-        if(transform.position.z > -bottomLimit)
+        if(transform.position.z < -bottomLimit)
         {
             transform.position = new Vector3(transform.position.x, transform.position.y, -bottomLimit);
+        }
+
+        if(transform.position.z > -topLimit)
+        {
+            transform.position = new Vector3(transform.position.x, transform.position.y, -topLimit);
         }
     }
 
