@@ -156,8 +156,8 @@ public class PlayerController : MonoBehaviour
             }
         } else if (collision.gameObject.CompareTag("Enemy1"))
         {
-            float halfDamage = 1.5f;
-            health -= halfDamage * Time.deltaTime;
+            float enemy1Damage = 1.5f;
+            health -= enemy1Damage * Time.deltaTime;
             if (health <= 0 && !menuEnable.activeSelf)
             {
                 menuEnable.SetActive(true);
