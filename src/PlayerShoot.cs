@@ -129,9 +129,7 @@ public class PlayerShoot : MonoBehaviour
 
             reloadText.SetActive(true);
 
-            // This uses 2.5 seconds, the same value as maxCounter, so the bar and the reload
-            // finish together.
-            if (counter >= 2.5f)
+            if (counter >= maxCounter)
             {
                 reloadSliderToggle.SetActive(false);
                 isReloading = false;
